@@ -89,8 +89,8 @@ namespace Peldera.Logging.Logger
         }
 
         /// <summary>
-        /// Maps Microsoft levels onto this logger. Only Error and Warning carry the exception.
-        /// Trace, Critical and any other level are written as Debug.
+        /// Maps Microsoft levels onto this logger. Only Error, Warning and Critical carry the
+        /// exception; Critical is written as Fatal. Trace and any other level are written as Debug.
         /// </summary>
         public void Log<TState>(LogLevel logLevel, EventId eventId, TState state, Exception exception, 
             Func<TState, Exception, string> formatter)
@@ -116,6 +116,9 @@ namespace Peldera.Logging.Logger
                     break;
                 case LogLevel.Warning:
                     Warning(message, exception);
+                    break;
+                case LogLevel.Critical:
+                    Fatal(message, exception);
                     break;
                 default:
                     Debug(message);

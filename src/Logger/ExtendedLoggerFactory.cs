@@ -21,6 +21,7 @@ namespace Peldera.Logging.Logger
         private ILogger _logger;
         private readonly ICustomLoggerConfiguration _loggerConfiguration;
         private List<Serilog.Core.ILogEventEnricher> _eventEnrichers;
+        private static TextWriter _selfLogWriter;
         
         private const string SeqDefaultUrl = "http://localhost:5341";
         private const string FullOutputTemplate =
@@ -161,7 +162,7 @@ namespace Peldera.Logging.Logger
         /// </summary>
         private static void InitSelfSerilogLogger(ICustomLoggerConfiguration config)
         {
-            if (config.LogFileLocation == null)
+            if (config.LogFileLocation.IsNullOrWhitespace())
             {
                 return;
             }
@@ -170,7 +171,11 @@ namespace Peldera.Logging.Logger
             DirectoryUtils.CreateIfNotExists(absoluteLogLocation);
             var selfLogFile = Path.Combine(absoluteLogLocation, "serilog_inner_log.log");
 
-            SelfLog.Enable(TextWriter.Synchronized(File.CreateText(selfLogFile)));
+            // The writer of an earlier build is closed before the file is created again.
+            SelfLog.Disable();
+            _selfLogWriter?.Dispose();
+            _selfLogWriter = TextWriter.Synchronized(File.CreateText(selfLogFile));
+            SelfLog.Enable(_selfLogWriter);
         }
 
         /// <summary>

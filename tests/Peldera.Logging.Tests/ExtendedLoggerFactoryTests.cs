@@ -84,9 +84,16 @@ namespace Peldera.Logging.Tests
                 new CustomLoggerConfiguration { LogFileLocation = directory, EnableInnerLog = true, EnableStdout = false },
                 new List<ILogEventEnricher> { new FailingEnricher() });
 
-            factory.Create(typeof(ExtendedLoggerFactoryTests)).Info("enriched");
+            var innerLog = Path.Combine(directory, "serilog_inner_log.log");
 
-            Assert.Contains("enricher failed", File.ReadAllText(Path.Combine(directory, "serilog_inner_log.log")));
+            factory.Create(typeof(ExtendedLoggerFactoryTests)).Info("enriched");
+            Assert.Contains("enricher failed", File.ReadAllText(innerLog));
+
+            // A rebuild closes the inner log it opened before and opens it anew.
+            factory.AddEnricher(new FailingEnricher());
+            factory.Create(typeof(ExtendedLoggerFactoryTests)).Info("enriched again");
+            Assert.Contains("enricher failed", File.ReadAllText(innerLog));
+            Assert.Single(new DirectoryInfo("/proc/self/fd").GetFiles(), fd => fd.LinkTarget == innerLog);
         }
 
         [Fact]

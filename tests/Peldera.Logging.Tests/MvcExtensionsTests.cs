@@ -34,9 +34,8 @@ namespace Peldera.Logging.Tests
             });
 
             Assert.Equal(new[] { "warning 2", "critical" }, lines.Select(line => line.GetProperty("Message").GetString()));
-            // Critical is written as Debug, without the exception.
-            Assert.Equal(new[] { "Warning", "Debug" }, lines.Select(line => line.GetProperty("Level").GetString()));
-            Assert.False(lines[1].TryGetProperty("Exception", out _));
+            Assert.Equal(new[] { "Warning", "Fatal" }, lines.Select(line => line.GetProperty("Level").GetString()));
+            Assert.Contains("InvalidOperationException: bad", lines[1].GetProperty("Exception").GetString());
             Assert.Equal(nameof(ExtendedLoggerProvider), lines[0].GetProperty("Class").GetString());
         }
 
