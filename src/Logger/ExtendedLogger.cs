@@ -85,7 +85,7 @@ namespace Peldera.Logging.Logger
         public void LogGracefulShutdown(string methodName)
         {
             Ensure.NotNullOrWhitespace(nameof(methodName), methodName);
-            Info($"{methodName} was canceled on request", null);
+            Info($"{methodName} was canceled on request");
         }
 
         /// <summary>

@@ -47,7 +47,7 @@ namespace Peldera.Logging.Logger
         public ExtendedLoggerFactory(LoggerConfiguration configuration, List<Serilog.Core.ILogEventEnricher> eventEnrichers = null)
         {
             _eventEnrichers = eventEnrichers == null ? new List<Serilog.Core.ILogEventEnricher>() : eventEnrichers;
-            _loggerConfiguration = new Logger.CustomLoggerConfiguration();
+            _loggerConfiguration = new CustomLoggerConfiguration();
             InitInstance(configuration);
         }
 

@@ -29,7 +29,7 @@ namespace Peldera.Logging.Logger
         /// </summary>
         public ILogger CreateLogger(string categoryName)
         {
-            _logger = LogManager.GetLogger(typeof(Logger.ExtendedLoggerProvider));
+            _logger = LogManager.GetLogger(typeof(ExtendedLoggerProvider));
             return _logger;
         }
     }
